@@ -101,6 +101,12 @@ namespace BadAtomXNA
 					deleteEnemies.Add(enemy);
 				}
 			}
+			// An enemy added after LoadEnemies (the editor's test quark) is handed on to spawn.
+			if (NextSpawn == null && UnspawnedEnemies.Count > 0)
+			{
+				NextSpawn = UnspawnedEnemies[0];
+				UnspawnedEnemies.RemoveAt(0);
+			}
 			// Only one spawn happens per frame. Enemies due before RestartTime stay as NextSpawn
 			// and block the queue behind them.
 			if (NextSpawn != null && NextSpawn.SpawnTime <= gameManager.GameManagerTime && NextSpawn.SpawnTime >= gameManager.RestartTime)

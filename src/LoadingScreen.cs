@@ -133,7 +133,7 @@ namespace BadAtomXNA
                 Vector2 position = (viewportSize - textSize*ScreenManager.MenuTextSizeFactor) / 2;
 
                 // Draw the text.
-                Color color = new Color(255, 255, 255, TransitionAlpha);
+                Color color = new Color((byte)255, (byte)255, (byte)255, TransitionAlpha);
 
                 spriteBatch.Begin();
                 // The alpha comes from TransitionAlpha, so the message fades in with the screen.

@@ -20,6 +20,7 @@ namespace BadAtomXNA
             MenuEntries.Add("Play Episode 1");
             MenuEntries.Add("Settings");
             MenuEntries.Add("Quit");
+            MenuEntries.Add("Level Editor");
         }
 
 
@@ -50,6 +51,9 @@ namespace BadAtomXNA
                 // Quit goes through the same confirmation as cancelling the menu.
                 case 3:
                     OnCancel();
+                    break;
+                case 4:
+                    LoadingScreen.Load(this.ScreenManager, new EventHandler<EventArgs>(LoadCreationScreen), true);
                     break;
             }
         }

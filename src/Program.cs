@@ -7,6 +7,7 @@ namespace BadAtomXNA
         {
             using (BadAtomGame game = new BadAtomGame())
             {
+                GamePadStandIn.AttachIfRequested(game);
                 game.Run();
             }
         }

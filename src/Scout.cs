@@ -120,7 +120,7 @@ namespace BadAtomXNA
         {
             // The spawn effect appears 10 units ahead along forward.
             Vector3 spawnPos = position + (10 * forward);
-            gameManager.AddAnimSprite(AnimSpriteType.Spawn, spawnPos, 140f, 80f, 30f, DrawMode.Additive);
+            gameManager.AddAnimSprite(AnimSpriteType.Spawn, spawnPos, 140f, 80f, 30f, DrawMode.Additive, 0);
             particleBoost.Enabled = true;
             Weapon.ActivateWeaponParticles = true;
             HasSpawned = true;
@@ -152,7 +152,7 @@ namespace BadAtomXNA
         /// </summary>
         public override void Cleanup()
         {
-            gameManager.AddAnimSprite(AnimSpriteType.ShipRed, position, 100 , 0, 20, DrawMode.AdditiveAndGlow);
+            gameManager.AddAnimSprite(AnimSpriteType.ShipRed, position, 100 , 0, 20, DrawMode.AdditiveAndGlow, 0);
             gameManager.AddParticleSystem(ParticleSystemType.ShipExplodeRed, world);
             gameManager.audioManager.Play3DCue("ship_explode", this);
 
