@@ -9,10 +9,10 @@ namespace BadAtomXNA
     {
         //***************
         //Times
-        public const float InitRestartTime = 0f;
-        public const float NoTutorialStartTime = 60f;
-        public const float NeutralizerTutorialTime = 40f;
-        public const float PowerupSpawnTime = 60f;
+        public const float InitRestartTime = 1f;
+        public const float NoTutorialStartTime = 30f;
+        public const float NeutralizerTutorialTime = 20f;
+        public const float PowerupSpawnTime = 24f;
         public const float DeathTimeout = 3f;
         public const float BlasterChargeTime = 1.5f;
         public const float BlasterVibrationTime = 0.2f;

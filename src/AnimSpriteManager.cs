@@ -1,0 +1,77 @@
+using System;
+using System.Collections.Generic;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Content;
+using Microsoft.Xna.Framework.Graphics;
+
+namespace BadAtomXNA
+{
+    /// <summary>
+    /// Owns the playing animated sprites, removes them when done and draws them additively.
+    /// </summary>
+    public class AnimSpriteManager : IDisposable
+    {
+        private List<AnimSprite> sprites = new List<AnimSprite>();
+        private BasicEffect effect;
+
+        public void Add(AnimSprite sprite)
+        {
+            sprites.Add(sprite);
+        }
+
+        public void Update(float elapsedTime)
+        {
+            for (int i = sprites.Count - 1; i >= 0; i--)
+            {
+                if (!sprites[i].Update(elapsedTime))
+                    sprites.RemoveAt(i);
+            }
+        }
+
+        public void Draw(GraphicsDevice gd, Vector3 cameraPosition, Vector3 viewUp, Matrix viewProjection, int player, bool glow)
+        {
+            if (sprites.Count == 0)
+                return;
+            effect.World = Matrix.Identity;
+            effect.View = Matrix.Identity;
+            effect.Projection = viewProjection;
+            gd.BlendState = BlendState.Additive;
+            gd.DepthStencilState = DepthStencilState.DepthRead;
+            gd.RasterizerState = RasterizerState.CullNone;
+            gd.SamplerStates[0] = SamplerState.LinearClamp;
+
+            foreach (AnimSprite sprite in sprites)
+                sprite.Draw(gd, effect, cameraPosition, viewUp);
+
+            gd.BlendState = BlendState.Opaque;
+            gd.DepthStencilState = DepthStencilState.Default;
+            gd.RasterizerState = RasterizerState.CullCounterClockwise;
+        }
+
+        public void LoadContent(GraphicsDevice gd, ContentManager content)
+        {
+            if (effect == null)
+            {
+                effect = new BasicEffect(gd);
+                effect.TextureEnabled = true;
+                effect.VertexColorEnabled = true;
+            }
+        }
+
+        /// <summary>
+        /// Drops every sprite.
+        /// </summary>
+        public void UnloadContent()
+        {
+            sprites.Clear();
+        }
+
+        public void Dispose()
+        {
+            sprites.Clear();
+            if (effect != null)
+                effect.Dispose();
+            effect = null;
+        }
+    }
+}
