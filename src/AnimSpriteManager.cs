@@ -32,30 +32,15 @@ namespace BadAtomXNA
         {
             if (sprites.Count == 0)
                 return;
-            effect.World = Matrix.Identity;
-            effect.View = Matrix.Identity;
-            effect.Projection = viewProjection;
-            gd.BlendState = BlendState.Additive;
-            gd.DepthStencilState = DepthStencilState.DepthRead;
-            gd.RasterizerState = RasterizerState.CullNone;
-            gd.SamplerStates[0] = SamplerState.LinearClamp;
-
+            ParticleManager.BeginAdditive(gd, effect, viewProjection);
             foreach (AnimSprite sprite in sprites)
                 sprite.Draw(gd, effect, cameraPosition, viewUp);
-
-            gd.BlendState = BlendState.Opaque;
-            gd.DepthStencilState = DepthStencilState.Default;
-            gd.RasterizerState = RasterizerState.CullCounterClockwise;
+            ParticleManager.EndAdditive(gd);
         }
 
         public void LoadContent(GraphicsDevice gd, ContentManager content)
         {
-            if (effect == null)
-            {
-                effect = new BasicEffect(gd);
-                effect.TextureEnabled = true;
-                effect.VertexColorEnabled = true;
-            }
+            effect = ParticleManager.CreateEffect(gd, effect);
         }
 
         /// <summary>

@@ -39,6 +39,18 @@ namespace BadAtomXNA
             Vector3 right = Vector3.Normalize(new Vector3(viewProjection.M11, viewProjection.M21, viewProjection.M31));
             Vector3 up = Vector3.Normalize(new Vector3(viewProjection.M12, viewProjection.M22, viewProjection.M32));
 
+            BeginAdditive(gd, effect, viewProjection);
+            foreach (ParticleSystem ps in systems)
+                ps.Draw(gd, effect, right, up);
+            EndAdditive(gd);
+        }
+
+        /// <summary>
+        /// Sets the device up for additive, depth-read, textured and tinted quads in world space;
+        /// AnimSpriteManager draws the same way.
+        /// </summary>
+        internal static void BeginAdditive(GraphicsDevice gd, BasicEffect effect, Matrix viewProjection)
+        {
             effect.World = Matrix.Identity;
             effect.View = Matrix.Identity;
             effect.Projection = viewProjection;
@@ -46,16 +58,19 @@ namespace BadAtomXNA
             gd.DepthStencilState = DepthStencilState.DepthRead;
             gd.RasterizerState = RasterizerState.CullNone;
             gd.SamplerStates[0] = SamplerState.LinearClamp;
+        }
 
-            foreach (ParticleSystem ps in systems)
-                ps.Draw(gd, effect, right, up);
-
+        /// <summary>
+        /// Puts back the opaque, depth-tested states the models draw with.
+        /// </summary>
+        internal static void EndAdditive(GraphicsDevice gd)
+        {
             gd.BlendState = BlendState.Opaque;
             gd.DepthStencilState = DepthStencilState.Default;
             gd.RasterizerState = RasterizerState.CullCounterClockwise;
         }
 
-        public void LoadContent(GraphicsDevice gd, ContentManager content)
+        internal static BasicEffect CreateEffect(GraphicsDevice gd, BasicEffect effect)
         {
             if (effect == null)
             {
@@ -63,6 +78,12 @@ namespace BadAtomXNA
                 effect.TextureEnabled = true;
                 effect.VertexColorEnabled = true;
             }
+            return effect;
+        }
+
+        public void LoadContent(GraphicsDevice gd, ContentManager content)
+        {
+            effect = CreateEffect(gd, effect);
         }
 
         /// <summary>
