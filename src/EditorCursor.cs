@@ -251,7 +251,7 @@ namespace BadAtomXNA
             {
                 gameManager.enemyManager.AddEnemy(new Quark(gameManager, 
                                                     gameManager.objectModels[1], 
-                                                    Waypoints, new Enemy("tester", "testgroup", "pQuark", 200, 1.0f, 25.0f, 0, 0, "", 0.0f, 0.0f, 0.0f), true));
+                                                    Waypoints, new Enemy("tester", "testgroup", "pQuark", 200, 1.0f, 25.0f, 0, 0, "", 1.0f, 1.0f, 1.0f), true));
             }
 
             // GamePad Controls

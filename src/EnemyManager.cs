@@ -217,6 +217,7 @@ namespace BadAtomXNA
 			}
 			SpawnedEnemies.Clear();
 			EnemyQueue.Clear();
+			NextSpawn = null;
 		}
 		#endregion
 	}

@@ -53,6 +53,8 @@ namespace BadAtomXNA
                     OnCancel();
                     break;
                 case 4:
+                    // The editor's test quark spawns at time 1, which must not be before the restart time.
+                    this.ScreenManager.GameManager.RestartTime = GameOptions.InitRestartTime;
                     LoadingScreen.Load(this.ScreenManager, new EventHandler<EventArgs>(LoadCreationScreen), true);
                     break;
             }

@@ -77,7 +77,7 @@ namespace BadAtomXNA
             // first try to open the titlestorage directly!
             try
             {
-                stream = File.OpenWrite(filename);
+                stream = File.Create(filename);
             }
             catch (System.UnauthorizedAccessException uae)
             {
@@ -89,7 +89,7 @@ namespace BadAtomXNA
                 filename = Path.Combine(container.Path, "Narrative.xml");
 
                 //trouble opening directly, redirect to write in storage device container.
-                stream = File.OpenWrite(filename);
+                stream = File.Create(filename);
                 if (stream == null)
                 {
                     container.Dispose();

@@ -450,7 +450,10 @@ namespace BadAtomXNA
             if (ShipControl.IsButtonPressedDPadUp() && chaseCamera.DesiredPositionOffset.Z > 100)
                 chaseCamera.DesiredPositionOffset -= new Vector3(0, 0, 100f);
 
-            ShipControl.EndInputProcessing();
+            // In the editor the cursor reads the input after the ship in the same frame and ends
+            // the processing itself; ending it here would leave the cursor no new presses.
+            if (gameManager.GameMode != GameMode.LevelCreation)
+                ShipControl.EndInputProcessing();
         }
 
         private void CalculateSpin(float elapsed)

@@ -52,7 +52,9 @@ namespace BadAtomXNA
 
         /// <summary>
         /// Returns the same list as the public field, not a copy, so callers can modify it.
+        /// Not serialized: the field already is, and both would load into the one list.
         /// </summary>
+        [XmlIgnore]
         public List<Waypoint> Waypoints
         {
             get { return waypoints; }
