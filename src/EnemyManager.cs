@@ -50,8 +50,8 @@ namespace BadAtomXNA
 			foreach (EnemyShip enemy in SpawnedEnemies)
 			{
 				// A result of zero from CollisionAtPosition counts as a hit; the first spawned
-				// enemy that hits is returned.
-				if (enemy.CollisionAtPosition(position) == 0)
+				// enemy still alive that hits is returned, so a destroyed one is not struck twice.
+				if (enemy.IsAlive && enemy.CollisionAtPosition(position) == 0)
 				{
 					return enemy;
 				}
