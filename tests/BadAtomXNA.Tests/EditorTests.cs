@@ -6,6 +6,7 @@ using System.Reflection;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
+using static BadAtomXNA.Tests.GameHarness;
 
 namespace BadAtomXNA.Tests
 {
@@ -17,12 +18,7 @@ namespace BadAtomXNA.Tests
         /// </summary>
         const string Folder = "C:/Bad Atom XNA/Bad Atom XNA/Content/WaypointFiles/";
 
-        static T Field<T>(object owner, string name)
-        {
-            return (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
-        }
-
-        static void Press(GameHarness game, params Keys[] keys)
+         static void Press(GameHarness game, params Keys[] keys)
         {
             foreach (Keys key in keys)
                 game.KeyDown(key);

@@ -7,26 +7,13 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
+using static BadAtomXNA.Tests.GameHarness;
 
 namespace BadAtomXNA.Tests
 {
     [Collection("Game")]
     public class MenuTests
     {
-        /// <summary>
-        /// A private field of the game, looked up on the object's class and its bases.
-        /// </summary>
-        static object Get(object obj, string name)
-        {
-            for (Type type = obj.GetType(); type != null; type = type.BaseType)
-            {
-                FieldInfo field = type.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-                if (field != null)
-                    return field.GetValue(obj);
-            }
-            throw new MissingFieldException(name);
-        }
-
         static void RunUntilActive<T>(GameHarness game) where T : GameScreen
         {
             game.RunUntil(() => game.Top is T && game.Top.ScreenState == ScreenState.Active);
@@ -34,17 +21,17 @@ namespace BadAtomXNA.Tests
 
         static int Selected(GameScreen menu)
         {
-            return (int)Get(menu, "selectedEntry");
+            return Field<int>(menu, "selectedEntry");
         }
 
         static string Message(GameScreen top)
         {
-            return (string)Get(Assert.IsType<MessageBoxScreen>(top), "message");
+            return Field<string>(Assert.IsType<MessageBoxScreen>(top), "message");
         }
 
         static Cue Cue(GameHarness game, string name)
         {
-            return (Cue)Get(game.Manager.audioManager, name);
+            return Field<Cue>(game.Manager.audioManager, name);
         }
 
         [Fact]
@@ -63,7 +50,7 @@ namespace BadAtomXNA.Tests
 
             // Quit asks first; accepting would exit the shared game, so only its wiring is read.
             Assert.StartsWith("Exit Bad Atom?", Message(game.Top));
-            Delegate accepted = (Delegate)Get(game.Top, "Accepted");
+            Delegate accepted = Field<Delegate>(game.Top, "Accepted");
             Assert.Equal("ExitMessageBoxAccepted", Assert.Single(accepted.GetInvocationList()).Method.Name);
 
             game.Tap(Buttons.B);
@@ -86,7 +73,7 @@ namespace BadAtomXNA.Tests
             game.Tap(Buttons.DPadDown);
             game.Tap(Buttons.A);
             RunUntilActive<OptionsMenuScreen>(game);
-            IList<string> entries = (IList<string>)Get(game.Top, "menuEntries");
+            IList<string> entries = Field<IList<string>>(game.Top, "menuEntries");
 
             foreach ((string gamma, byte grey) in new[] { ("Medium", (byte)18), ("High", (byte)33), ("Low", (byte)3) })
             {
@@ -114,12 +101,12 @@ namespace BadAtomXNA.Tests
             game.Tap(Buttons.DPadDown);
             game.Tap(Buttons.A);
             RunUntilActive<StoryboardScreen>(game);
-            object slides = Get(game.Top, "storyboardManager");
+            object slides = Field<object>(game.Top, "storyboardManager");
             Assert.Equal("sb1_intro", Cue(game, "narrativeCue").Name);
 
             // The first slide shows for its 4 seconds, then the second one plays its line.
             int frames = 0;
-            for (; (int)Get(slides, "slideIndex") == 0; frames++)
+            for (; Field<int>(slides, "slideIndex") == 0; frames++)
                 game.Step();
             Assert.InRange(frames, 237, 241);
             Cue line = Cue(game, "narrativeCue");
@@ -128,14 +115,14 @@ namespace BadAtomXNA.Tests
             // Start asks; while asking, the slide time and the line wait; cancelling resumes both.
             game.Tap(Buttons.Start);
             Assert.StartsWith("Skip Storyboard?", Message(game.Top));
-            float left = (float)Get(slides, "messageTime");
+            float left = Field<float>(slides, "messageTime");
             game.Run(0.5);
-            Assert.Equal(left, (float)Get(slides, "messageTime"));
+            Assert.Equal(left, Field<float>(slides, "messageTime"));
             Assert.True(line.IsPaused);
             game.Tap(Buttons.B);
             Assert.True(line.IsPlaying && !line.IsPaused);
             game.Step();
-            Assert.True((float)Get(slides, "messageTime") < left);
+            Assert.True(Field<float>(slides, "messageTime") < left);
 
             // Back asks too, and accepting goes on to the level from the menu's start time.
             game.Tap(Buttons.Back);
@@ -172,8 +159,8 @@ namespace BadAtomXNA.Tests
             game.Run(0.1);
             Assert.True(game.Manager.GameManagerTime > time);
 
-            Func<Cue> spawning = () => ((IEnumerable)Get(game.Manager.audioManager, "activeCues")).Cast<object>()
-                .Select(c => (Cue)Get(c, "Cue")).SingleOrDefault(c => c.Name == "ship_spawn");
+            Func<Cue> spawning = () => (Field<IEnumerable>(game.Manager.audioManager, "activeCues")).Cast<object>()
+                .Select(c => Field<Cue>(c, "Cue")).SingleOrDefault(c => c.Name == "ship_spawn");
             game.RunUntil(() => spawning() != null);
             Cue spawn = spawning();
             game.Tap(Buttons.Start);

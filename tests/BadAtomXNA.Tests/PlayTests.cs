@@ -6,6 +6,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
+using static BadAtomXNA.Tests.GameHarness;
 
 namespace BadAtomXNA.Tests
 {
@@ -16,42 +17,6 @@ namespace BadAtomXNA.Tests
     public class PlayTests
     {
         static readonly Keys[] wasd = { Keys.D, Keys.A, Keys.W, Keys.S };
-
-        /// <summary>
-        /// Level 1 from a restart time, as the pad prompt's and loading screen's callbacks add it.
-        /// </summary>
-        static Ship Start(GameHarness game, float restartTime)
-        {
-            foreach (GameScreen screen in game.Screens.GetScreens())
-                game.Screens.RemoveScreen(screen);
-            game.Manager.RestartTime = restartTime;
-            game.Screens.AddScreen(new GameplayScreen(GameMode.SinglePlayer, 1));
-            // Until the craft has spawned in and any shots left from earlier play have ended (the
-            // projectile manager outlives levels), then a frame of its controls with inputs released.
-            game.RunUntil(() => game.Top is GameplayScreen && game.Top.IsActive && game.Manager.Player.IsAlive
-                && Get<LinkedList<Projectile>>(Get<ProjectileManager>(game.Manager, "projectile"), "projectiles").Count == 0);
-            game.Step();
-            return game.Manager.Player;
-        }
-
-        static T Get<T>(object owner, string field)
-        {
-            return (T)owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
-        }
-
-        static List<EnemyShip> Spawned(GameHarness game)
-        {
-            return Get<List<EnemyShip>>(game.Manager.enemyManager, "SpawnedEnemies");
-        }
-
-        /// <summary>
-        /// The cues the sound engine is playing.
-        /// </summary>
-        static List<Cue> Cues(GameHarness game)
-        {
-            AudioEngine engine = Get<AudioEngine>(game.Manager.audioManager, "audioEngine");
-            return (List<Cue>)typeof(AudioEngine).GetField("ActiveCues", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(engine);
-        }
 
         /// <summary>
         /// Steers with W A S D, a frame at a time, to hover over the target until the condition
@@ -85,7 +50,7 @@ namespace BadAtomXNA.Tests
         {
             GameHarness game = GameHarness.Reset();
             // After the practice quark, before PowerupSpawnTime; nothing spawns until 32.
-            Ship player = Start(game, 21.1f);
+            Ship player = game.StartLevel(21.1f);
 
             // Keys only: the stand-in pad has no left-stick setter.
             game.KeyDown(Keys.D);
@@ -121,11 +86,11 @@ namespace BadAtomXNA.Tests
         public void TheTutorialQuarkSpawnsOnTimeAndABlastDestroysItForPointsAndItsDeathEvent()
         {
             GameHarness game = GameHarness.Reset();
-            Ship player = Start(game, 11f);
+            Ship player = game.StartLevel(11f);
             game.RunUntil(() => game.Manager.GameManagerTime > 11.99f);
-            Assert.Empty(Spawned(game));
+            Assert.Empty(game.Spawned());
             game.Step();
-            EnemyShip quark = Assert.Single(Spawned(game));
+            EnemyShip quark = Assert.Single(game.Spawned());
             Assert.Equal(12f, quark.SpawnTime);
             // Its spawn event 10 stops the clock until it is destroyed.
             Assert.False(game.Manager.GameTimerIsRunning);
@@ -141,7 +106,7 @@ namespace BadAtomXNA.Tests
             Assert.Equal(GameOptions.QuarkPoints, player.Score);
             Assert.True(game.Manager.GameTimerIsRunning);
             game.Step();
-            Assert.Empty(Spawned(game));
+            Assert.Empty(game.Spawned());
         }
 
         [Theory]
@@ -151,9 +116,9 @@ namespace BadAtomXNA.Tests
         public void EachEnemyKindStrikesACraftHoveringInItsLine(float restartTime, Type kind)
         {
             GameHarness game = GameHarness.Reset();
-            Ship player = Start(game, restartTime);
-            game.RunUntil(() => Spawned(game).Count > 0);
-            EnemyShip enemy = Assert.Single(Spawned(game));
+            Ship player = game.StartLevel(restartTime);
+            game.RunUntil(() => game.Spawned().Count > 0);
+            EnemyShip enemy = Assert.Single(game.Spawned());
             Assert.IsType(kind, enemy);
 
             // Hover where the enemy was 0.65 s ago: where the scout's shots, fired outward from
@@ -164,7 +129,7 @@ namespace BadAtomXNA.Tests
                 trail.Enqueue(enemy.Position);
                 return trail.Count > 39 ? trail.Dequeue() : trail.Peek();
             }, () => !player.IsAlive, 9);
-            Assert.Equal(new[] { enemy }, Spawned(game));
+            Assert.Equal(new[] { enemy }, game.Spawned());
             Assert.True(enemy.IsAlive);
         }
 
@@ -172,15 +137,15 @@ namespace BadAtomXNA.Tests
         public void DeathRewindsTheClockToTheCheckpointAndReloadsTheLevelFromThere()
         {
             GameHarness game = GameHarness.Reset();
-            Start(game, 44.5f);
+            game.StartLevel(44.5f);
             GameplayScreen level = (GameplayScreen)game.Top;
-            game.RunUntil(() => Spawned(game).Count > 0, 6);
+            game.RunUntil(() => game.Spawned().Count > 0, 6);
             // The checkpoint line (narrative 1000) at 45 saved the clock.
             float checkpoint = game.Manager.RestartTime;
             Assert.InRange(checkpoint, 45f, 45.1f);
 
             // Into the leaper's beam.
-            EnemyShip leaper = Spawned(game)[0];
+            EnemyShip leaper = game.Spawned()[0];
             Fly(game, () => leaper.Position, () => !game.Manager.Player.IsAlive, 6);
             Assert.Equal(checkpoint, game.Manager.GameManagerTime);
             Assert.True(level.resetting);
@@ -189,35 +154,35 @@ namespace BadAtomXNA.Tests
             Assert.Same(level, game.Top);
             game.RunUntil(() => game.Top is GameplayScreen && game.Top != level && game.Top.IsActive, 2);
             Assert.InRange(game.Manager.GameManagerTime, checkpoint, checkpoint + 0.05f);
-            Assert.Empty(Spawned(game));
+            Assert.Empty(game.Spawned());
             EnemyManager enemies = game.Manager.enemyManager;
-            Assert.Equal(new[] { 50f, 60f }, new[] { Get<EnemyShip>(enemies, "NextSpawn") }
-                .Concat(Get<Queue<EnemyShip>>(enemies, "EnemyQueue")).Select(e => e.SpawnTime));
+            Assert.Equal(new[] { 50f, 60f }, new[] { Field<EnemyShip>(enemies, "NextSpawn") }
+                .Concat(Field<Queue<EnemyShip>>(enemies, "EnemyQueue")).Select(e => e.SpawnTime));
         }
 
         [Fact]
         public void QuarksUnsettleTheAtomTheNeutralizerClearsThemAndACollapseKillsAll()
         {
             GameHarness game = GameHarness.Reset();
-            Ship player = Start(game, 31.5f);
-            game.RunUntil(() => Spawned(game).Count == 1);
+            Ship player = game.StartLevel(31.5f);
+            game.RunUntil(() => game.Spawned().Count == 1);
             Assert.Equal(1 - GameOptions.QuarkInstability, player.StableSetPoint, 4);
 
-            EnemyShip quark = Spawned(game)[0];
-            Cue[] playing = Cues(game).ToArray();
+            EnemyShip quark = game.Spawned()[0];
+            Cue[] playing = game.Cues().ToArray();
             GamePadStandIn.Press(Buttons.LeftShoulder | Buttons.RightShoulder);
             game.Step();
             GamePadStandIn.Release(Buttons.LeftShoulder | Buttons.RightShoulder);
             Assert.False(quark.IsAlive);
-            Assert.Contains("neutralizer", Cues(game).Except(playing).Select(c => c.Name));
+            Assert.Contains("neutralizer", game.Cues().Except(playing).Select(c => c.Name));
             Assert.Equal(1 - GameOptions.NeutralizerEnergy, player.PositiveEnergy, 4);
             Assert.Equal(1 - GameOptions.NeutralizerEnergy, player.NegativeEnergy, 4);
             game.Step();
-            Assert.Empty(Spawned(game));
+            Assert.Empty(game.Spawned());
             Assert.Equal(1f, player.StableSetPoint, 4);
 
-            game.RunUntil(() => Spawned(game).Count == 1);
-            quark = Spawned(game)[0];
+            game.RunUntil(() => game.Spawned().Count == 1);
+            quark = game.Spawned()[0];
             // Four more quarks' worth of instability, and the stability drifted nearly down to it.
             player.StableSetPoint -= 4 * GameOptions.QuarkInstability;
             player.Stabilization = 0.01f;
@@ -231,8 +196,8 @@ namespace BadAtomXNA.Tests
         public void AfterPowerupSpawnTimeTwoPowerupsOrbitAndTouchingOneRefillsItsPool()
         {
             GameHarness game = GameHarness.Reset();
-            Ship player = Start(game, 23f);
-            LinkedList<Powerup> powerups = Get<LinkedList<Powerup>>(Get<PowerupManager>(game.Manager, "powerupManager"), "Powerups");
+            Ship player = game.StartLevel(23f);
+            LinkedList<Powerup> powerups = Field<LinkedList<Powerup>>(Field<PowerupManager>(game.Manager, "powerupManager"), "Powerups");
             game.RunUntil(() => game.Manager.GameManagerTime > 23.99f);
             Assert.Empty(powerups);
             game.Run(0.1);

@@ -7,6 +7,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
+using static BadAtomXNA.Tests.GameHarness;
 
 namespace BadAtomXNA.Tests
 {
@@ -19,44 +20,11 @@ namespace BadAtomXNA.Tests
     {
         const float frame = 1 / 60f;
 
-        static Ship Start(GameHarness game, float restartTime)
-        {
-            foreach (GameScreen screen in game.Screens.GetScreens())
-                game.Screens.RemoveScreen(screen);
-            game.Manager.RestartTime = restartTime;
-            game.Screens.AddScreen(new GameplayScreen(GameMode.SinglePlayer, 1));
-            // Until the craft has spawned in and any shots left from earlier play have ended (the
-            // projectile manager outlives levels), then a frame of its controls with inputs released.
-            game.RunUntil(() => game.Top is GameplayScreen && game.Top.IsActive && game.Manager.Player.IsAlive
-                && Get<LinkedList<Projectile>>(Get<ProjectileManager>(game.Manager, "projectile"), "projectiles").Count == 0);
-            game.Step();
-            return game.Manager.Player;
-        }
-
-        static T Get<T>(object owner, string field)
-        {
-            return (T)owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
-        }
-
-        static List<EnemyShip> Spawned(GameHarness game)
-        {
-            return Get<List<EnemyShip>>(game.Manager.enemyManager, "SpawnedEnemies");
-        }
-
-        /// <summary>
-        /// The cues the sound engine is playing.
-        /// </summary>
-        static List<Cue> Cues(GameHarness game)
-        {
-            AudioEngine engine = Get<AudioEngine>(game.Manager.audioManager, "audioEngine");
-            return (List<Cue>)typeof(AudioEngine).GetField("ActiveCues", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(engine);
-        }
-
         [Fact]
         public void EnemiesQueueBySpawnTimeFromTheLoadTimeAndSpawnOneAFrame()
         {
             GameHarness game = GameHarness.Reset();
-            Start(game, 33f);
+            game.StartLevel(33f);
             // The level's enemies in reverse order, written with the game's own list format.
             EnemyList list = EnemyList.Load("Content/levels/level1/EnemySettings.xml");
             list.enemies.Reverse();
@@ -65,14 +33,14 @@ namespace BadAtomXNA.Tests
             EnemyManager enemies = game.Manager.enemyManager;
             enemies.UnloadEnemies();
             enemies.LoadEnemies(file);
-            Assert.Equal(new[] { 34f, 38f, 42f, 50f, 60f }, new[] { Get<EnemyShip>(enemies, "NextSpawn") }
-                .Concat(Get<Queue<EnemyShip>>(enemies, "EnemyQueue")).Select(e => e.SpawnTime));
+            Assert.Equal(new[] { 34f, 38f, 42f, 50f, 60f }, new[] { Field<EnemyShip>(enemies, "NextSpawn") }
+                .Concat(Field<Queue<EnemyShip>>(enemies, "EnemyQueue")).Select(e => e.SpawnTime));
 
             game.Manager.GameManagerTime = 44;
             foreach (float[] due in new[] { new[] { 34f }, new[] { 34f, 38f }, new[] { 34f, 38f, 42f }, new[] { 34f, 38f, 42f } })
             {
                 game.Step();
-                Assert.Equal(due, Spawned(game).Select(e => e.SpawnTime));
+                Assert.Equal(due, game.Spawned().Select(e => e.SpawnTime));
             }
         }
 
@@ -84,10 +52,10 @@ namespace BadAtomXNA.Tests
         public void SplashDamageFallsOffQuadraticallyInsideItsRadiusOnly(float distance, float energyLeft)
         {
             GameHarness game = GameHarness.Reset();
-            Ship player = Start(game, 2f);
+            Ship player = game.StartLevel(2f);
             player.AddEnergy(0.5f);
             game.Manager.AddDamageSplash(1, 0.4f, player.Position + new Vector3(0, distance, 0), 100);
-            Assert.Equal(energyLeft, Get<float>(player, "energy"), 4);
+            Assert.Equal(energyLeft, Field<float>(player, "energy"), 4);
             Assert.True(player.IsAlive);
         }
 
@@ -96,7 +64,7 @@ namespace BadAtomXNA.Tests
         {
             GameHarness game = GameHarness.Reset();
             // After PowerupSpawnTime, so shots cost energy; nothing spawns before 32.
-            Ship player = Start(game, 25f);
+            Ship player = game.StartLevel(25f);
             Assert.Equal(0.1f, player.PositiveCharge, 4);
             game.Run(0.5);
             Assert.Equal(0.4f, player.PositiveCharge, 3);
@@ -125,8 +93,8 @@ namespace BadAtomXNA.Tests
         public void OneShotDelayServesBothBlastersAndShortensWithSpinEitherWay()
         {
             GameHarness game = GameHarness.Reset();
-            Ship player = Start(game, 2f);
-            Blasters blasters = Get<Blasters>(player, "ShipBlasters");
+            Ship player = game.StartLevel(2f);
+            Blasters blasters = Field<Blasters>(player, "ShipBlasters");
             game.Step();
             Assert.Equal(1f, player.FiringRate);
 
@@ -154,7 +122,7 @@ namespace BadAtomXNA.Tests
         public void StabilityDriftsATenthASecondTowardTheSetPoint()
         {
             GameHarness game = GameHarness.Reset();
-            Ship player = Start(game, 2f);
+            Ship player = game.StartLevel(2f);
             player.Stabilization = 0.5f;
             game.Run(1);
             Assert.Equal(0.6f, player.Stabilization, 2);
@@ -174,12 +142,12 @@ namespace BadAtomXNA.Tests
         {
             GameHarness game = GameHarness.Reset();
             // The tutorial quark stops the clock at 12; the practice quark comes at 21.
-            Ship player = Start(game, restartTime);
-            game.RunUntil(() => Spawned(game).Count > 0);
-            EnemyShip quark = Spawned(game)[0];
+            Ship player = game.StartLevel(restartTime);
+            game.RunUntil(() => game.Spawned().Count > 0);
+            EnemyShip quark = game.Spawned()[0];
             player.PositiveEnergy = positive;
             player.NegativeEnergy = negative;
-            Cue[] playing = Cues(game).ToArray();
+            Cue[] playing = game.Cues().ToArray();
             GamePadStandIn.Press(Buttons.LeftShoulder | Buttons.RightShoulder);
             game.Step();
             GamePadStandIn.Release(Buttons.LeftShoulder | Buttons.RightShoulder);
@@ -189,7 +157,7 @@ namespace BadAtomXNA.Tests
             Assert.Equal(!cleared, quark.IsAlive);
             Assert.Equal(positive - cost, player.PositiveEnergy, 4);
             Assert.Equal(negative - cost, player.NegativeEnergy, 4);
-            List<string> started = Cues(game).Except(playing).Select(c => c.Name).ToList();
+            List<string> started = game.Cues().Except(playing).Select(c => c.Name).ToList();
             Assert.Equal(cue == "menu_change", started.Contains("menu_change"));
             Assert.Equal(cleared, started.Contains("neutralizer"));
         }
@@ -198,7 +166,7 @@ namespace BadAtomXNA.Tests
         public void EnemyControlsStayOnTheirSpheresAndRepeatForTheSameSeed()
         {
             GameHarness game = GameHarness.Reset();
-            Ship player = Start(game, 2f);
+            Ship player = game.StartLevel(2f);
 
             // The scouts' random flight: a start inside the shell and a path set by the seed.
             Vector3 start = RandomSphericalControl.GetRandomPointInSphere(100, 550, 7600);
@@ -253,9 +221,9 @@ namespace BadAtomXNA.Tests
         {
             GameHarness game = GameHarness.Reset();
             // The practice quark at 21 flies Waypoints0 mirrored in X and Y at speed 100.
-            Start(game, 20.5f);
-            game.RunUntil(() => Spawned(game).Count > 0);
-            EnemyShip quark = Spawned(game)[0];
+            game.StartLevel(20.5f);
+            game.RunUntil(() => game.Spawned().Count > 0);
+            EnemyShip quark = game.Spawned()[0];
             Assert.Equal(new Vector3(-300, 0, 0), quark.Position);
             game.Run(1);
             Assert.Equal(100f, quark.Velocity.Length(), 2);
@@ -269,7 +237,7 @@ namespace BadAtomXNA.Tests
         public void EnemyWeaponsChargeAtTheirOwnRates()
         {
             GameHarness game = GameHarness.Reset();
-            Ship player = Start(game, 2f);
+            Ship player = game.StartLevel(2f);
             GameManager manager = game.Manager;
 
             // The scout's gun: 0.2 a second above a 0.1 floor; ready after 1.5 s, then 1 s a shot.
@@ -313,10 +281,10 @@ namespace BadAtomXNA.Tests
         public void ShotsEndOnTheFirstEnemyOrCraftTheyReachOrAtTheirDestination()
         {
             GameHarness game = GameHarness.Reset();
-            Ship player = Start(game, 11f);
-            game.RunUntil(() => Spawned(game).Count > 0);
-            EnemyShip quark = Spawned(game)[0];
-            LinkedList<Projectile> shots = Get<LinkedList<Projectile>>(Get<ProjectileManager>(game.Manager, "projectile"), "projectiles");
+            Ship player = game.StartLevel(11f);
+            game.RunUntil(() => game.Spawned().Count > 0);
+            EnemyShip quark = game.Spawned()[0];
+            LinkedList<Projectile> shots = Field<LinkedList<Projectile>>(Field<ProjectileManager>(game.Manager, "projectile"), "projectiles");
             Vector3 across = new Vector3(0, 0, 100);
             Action<int, float, Vector3> fire = (owner, damage, through) => game.Manager.AddProjectile(ProjectileType.Blaster,
                 owner, Matrix.CreateTranslation(through + across), 1000, damage, through - across, RenderTechnique.ViewMapping);

@@ -6,6 +6,7 @@ using System.Threading;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Xunit;
+using static BadAtomXNA.Tests.GameHarness;
 
 namespace BadAtomXNA.Tests
 {
@@ -20,12 +21,7 @@ namespace BadAtomXNA.Tests
             public Vector3 Velocity { get { return Vector3.Zero; } }
         }
 
-        static T Field<T>(object owner, string name)
-        {
-            return (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(owner);
-        }
-
-        [Fact]
+         [Fact]
         public void LevelMusicPlaysAndA3DCueFollowsItsEmitterThenGoesBackToThePool()
         {
             GameHarness game = GameHarness.Reset();

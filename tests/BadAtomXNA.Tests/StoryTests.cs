@@ -4,18 +4,14 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
+using static BadAtomXNA.Tests.GameHarness;
 
 namespace BadAtomXNA.Tests
 {
     [Collection("Game")]
     public class StoryTests
     {
-        static T Field<T>(object owner, string name)
-        {
-            return (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(owner);
-        }
-
-        static string Subtitle(GameManager manager) { return Field<string>(manager.narrativeManager, "Subtitle"); }
+         static string Subtitle(GameManager manager) { return Field<string>(manager.narrativeManager, "Subtitle"); }
         static string Message(GameManager manager) { return Field<string>(manager.narrativeManager, "Message"); }
         static Cue Narration(GameManager manager) { return Field<Cue>(manager.audioManager, "narrativeCue"); }
 
