@@ -80,6 +80,7 @@ namespace BadAtomXNA
                 while (!result.IsCompleted);
                 Microsoft.Xna.Framework.Storage.StorageDevice device =
                     Microsoft.Xna.Framework.GamerServices.Guide.EndShowStorageDeviceSelector(result);
+                if (device == null) return false;
                 StorageContainer container = device.OpenContainer("BadAtomXNA");
 
                 // The save name is replaced with a fixed file inside the container, whatever
@@ -129,9 +130,10 @@ namespace BadAtomXNA
             // A missing file yields null; other IO or XML errors propagate.
             if (stream == null) return null;
             XmlSerializer worldSerializer = new XmlSerializer(typeof(EnemyList));
-            EnemyList world = (EnemyList)worldSerializer.Deserialize(stream);
+            EnemyList world;
+            try { world = (EnemyList)worldSerializer.Deserialize(stream); }
+            finally { stream.Close(); }
             worldSerializer = null;
-            stream.Close();
             stream = null;
             return world;
         }

@@ -146,7 +146,8 @@ namespace BadAtomXNA
 		// Uses XmlReaders
 		public void LoadEnemies(string Path)
 		{
-			enemies = EnemyList.Load(Path).enemies.ToArray();
+			// A missing file (Load's null) loads no enemies.
+			enemies = (EnemyList.Load(Path) ?? new EnemyList()).enemies.ToArray();
 			for (int x = 0; x < enemies.Length; x++)
 			{
 				switch(enemies[x].type) // Using a string switch here for different sorts of enemies

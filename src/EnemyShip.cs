@@ -252,9 +252,9 @@ namespace BadAtomXNA
 
             
             // Using the negation of the effect created by the ion beam
-            if (energy == 0.0f)
+            if (energy == 0.0f && isAlive)
             {
-                // Score and the death event come in the same call that brings energy to zero.
+                // Score and the death event come once, in the call that brings energy to zero.
                 isAlive = false;
 
                 // Destroyed -score
@@ -298,6 +298,7 @@ namespace BadAtomXNA
                     this.box.Dispose();
                     this.box = null;
                 }
+                isDisposed = true;
             }
         }
     }

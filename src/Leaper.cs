@@ -110,9 +110,7 @@ namespace BadAtomXNA
 
 		public override BadAtomXNA.EnemyType GetEnemyType()
 		{
-			// This returns Scout, not Leaper, so checks on the enemy type, such as KillQuarks,
-			// treat it as a Scout.
-			return EnemyType.Scout;
+			return EnemyType.Leaper;
 		}
 		public override void SpawnEnemy()
 		{

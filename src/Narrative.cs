@@ -85,6 +85,7 @@ namespace BadAtomXNA
                 IAsyncResult result = Guide.BeginShowStorageDeviceSelector(null, null);
                 while (!result.IsCompleted) ;
                 StorageDevice device = Guide.EndShowStorageDeviceSelector(result);
+                if (device == null) return false;
                 StorageContainer container = device.OpenContainer("BadAtomXNA");
                 filename = Path.Combine(container.Path, "Narrative.xml");
 
@@ -142,10 +143,11 @@ namespace BadAtomXNA
             XmlSerializer serializer = new XmlSerializer(typeof(NarrativeList));
             // XmlSerializer handles only public members, so the narratives list and every public
             // Narrative field round-trip.
-            NarrativeList NarrativeList = (NarrativeList)serializer.Deserialize(stream);
+            NarrativeList NarrativeList;
+            try { NarrativeList = (NarrativeList)serializer.Deserialize(stream); }
+            finally { stream.Close(); }
             serializer = null;
 
-            stream.Close();
             stream = null;
 
             return NarrativeList;

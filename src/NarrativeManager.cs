@@ -130,7 +130,7 @@ namespace BadAtomXNA
 		{
 			if (!loaded)
 			{
-				NarrationList = NarrativeList.Load(Path);
+				NarrationList = NarrativeList.Load(Path) ?? new NarrativeList();
 				// Sorting puts the queue in event-time order; Update only looks at the head of the
 				// queue.
 				NarrationList.narratives.Sort();
@@ -181,9 +181,8 @@ namespace BadAtomXNA
 			try
 			{
 				Narrative narrativeContainment = (Narrative)NarrativeHash[eventID];
-				// A Compare result is non-zero for any non-empty quote, so the sum is non-zero
-				// when at least one line has text, unless opposite signs cancel.
-				if (String.Compare(narrativeContainment.quote, "") + String.Compare(narrativeContainment.quote2, "") + String.Compare(narrativeContainment.quote3, "") != 0)
+				// Shown when at least one line has text.
+				if (!String.IsNullOrEmpty(narrativeContainment.quote) || !String.IsNullOrEmpty(narrativeContainment.quote2) || !String.IsNullOrEmpty(narrativeContainment.quote3))
 				{
 					SetSubtitle(narrativeContainment.duration, narrativeContainment.quote, narrativeContainment.quote2, narrativeContainment.quote3);
 				}

@@ -99,9 +99,9 @@ namespace BadAtomXNA
  
         public override void Update(GameTime gameTime)
         {
-            // Every update that finds the current pad disconnected switches to player one's pad
-            // and pushes an activation screen.
-            if (InputManager.GetInstance().CurrentPadState.IsConnected == false)
+            // An update that finds the current pad disconnected, with no activation screen up yet,
+            // switches to player one's pad and pushes one.
+            if (InputManager.GetInstance().CurrentPadState.IsConnected == false && !screens.Exists(screen => screen is GamePadActivationScreen))
             {                
                 InputManager.GetInstance().SetActiveGamePad(PlayerIndex.One);
                 AddScreen(new GamePadActivationScreen(gameManager));

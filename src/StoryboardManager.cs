@@ -62,7 +62,8 @@ namespace BadAtomXNA
 
                 // E.g. level 2 reads "Content/levels/level2/Storyboard.xml" and its images from
                 // "Content/Storyboards/level2/".
-                StorySlides = StoryboardList.Load("Content/levels/level" + gameManager.LevelNumber.ToString() + "/Storyboard.xml");
+                // A missing file (Load's null) is an empty storyboard, which ends at once.
+                StorySlides = StoryboardList.Load("Content/levels/level" + gameManager.LevelNumber.ToString() + "/Storyboard.xml") ?? new StoryboardList();
                 Slides = StorySlides.slides.ToArray();
 
                 int numSlides = Slides.GetLength(0);
@@ -80,7 +81,7 @@ namespace BadAtomXNA
                 // and Y 75; Y uses the full height, so it must be computed first.
                 if ((float)ScreenRect.Width / (float)ScreenRect.Height < 1.5f)   // 4:3 aspect ratio
                 {
-                    Height = (ScreenRect.Height * 3) / 4;
+                    Height = (ScreenRect.Width * 9) / 16;
                     ScreenRect.Y = (ScreenRect.Height - Height) / 2;
                     ScreenRect.Height = Height;
                 }                  

@@ -87,6 +87,11 @@ namespace BadAtomXNA.Tests
             Assert.Null(StoryboardList.Load(missing));
             Assert.Null(LightList.Load(missing));
             Assert.Null(WaypointList.Load(missing));
+
+            // A level without an enemy file loads no enemies.
+            EnemyManager enemies = GameHarness.Instance.Manager.enemyManager;
+            enemies.LoadEnemies(missing);
+            Assert.Empty(GameHarness.Field<Enemy[]>(enemies, "enemies"));
         }
     }
 }

@@ -105,6 +105,9 @@ namespace BadAtomXNA.Tests
             Assert.Equal(2u, player.ShotsFired);
             Assert.Equal(GameOptions.QuarkPoints, player.Score);
             Assert.True(game.Manager.GameTimerIsRunning);
+            // A hit on the wreck before it is removed scores nothing more.
+            quark.AddEnergy(-1);
+            Assert.Equal(GameOptions.QuarkPoints, player.Score);
             game.Step();
             Assert.Empty(game.Spawned());
         }
@@ -120,6 +123,7 @@ namespace BadAtomXNA.Tests
             game.RunUntil(() => game.Spawned().Count > 0);
             EnemyShip enemy = Assert.Single(game.Spawned());
             Assert.IsType(kind, enemy);
+            Assert.Equal(kind.Name, enemy.GetEnemyType().ToString());
 
             // Hover where the enemy was 0.65 s ago: where the scout's shots, fired outward from
             // it, cross the craft's sphere. The leaper holds still; the tank homes in anyway.

@@ -149,6 +149,12 @@ namespace BadAtomXNA.Tests
             Assert.True(game.Has<LoadingScreen>());
             RunUntilActive<GameplayScreen>(game);
             Assert.Equal(1, manager.LevelNumber);
+
+            // A level folder without a storyboard file has no slides and goes straight on.
+            Directory.CreateDirectory("Content/levels/level99");
+            game.Screens.AddScreen(new StoryboardScreen(99, true));
+            Directory.Delete("Content/levels/level99");
+            RunUntilActive<MainMenuScreen>(game);
         }
     }
 }
