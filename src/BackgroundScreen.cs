@@ -52,12 +52,12 @@ namespace BadAtomXNA
             // is the screen narrower than widescreen (like 4:3)?
             float resolutionRatio = (float)fullscreen.Width / fullscreen.Height;
             // Below 1.5 the screen counts as narrower than widescreen. For 1024x768 the ratio is
-            // 1.33, so idealHeight is 768 * 3 / 4 = 576 and Y is (768 - 576) / 2 = 96, which
-            // centers a band vertically.
+            // 1.33, so idealHeight is 1024 * 9 / 16 = 576 and Y is (768 - 576) / 2 = 96, which
+            // centers a widescreen band vertically.
             if (resolutionRatio < 1.5f)
             {
                 // vertically center the background image
-                int idealHeight = fullscreen.Height * 3 / 4;
+                int idealHeight = fullscreen.Width * 9 / 16;
                 fullscreen.Y = (fullscreen.Height - idealHeight) / 2;
                 fullscreen.Height = idealHeight;
             }

@@ -970,6 +970,7 @@ namespace BadAtomXNA
                     particle.Dispose();
                     particle = null;
                 }
+                isDisposed = true;
             }
         }
 

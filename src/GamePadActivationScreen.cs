@@ -50,6 +50,11 @@ namespace BadAtomXNA
                 (int)(Button.Width * this.ScreenManager.MenuTextSizeFactor),
                 (int)(Button.Height * this.ScreenManager.MenuTextSizeFactor));
         }
+
+        public override void UnloadContent()
+        {
+            content.Unload();
+        }
         #endregion
 		#endregion
 

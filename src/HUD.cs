@@ -106,8 +106,8 @@ namespace BadAtomXNA
             DrawBar(fontManager, dStability, sStability, hudStableBar, hudStableFill, GameOptions.stableBarColor, gameManager.Player.Stabilization);
         }
         /// <summary>
-        /// fill is expected in 0..1. dRect arrives by value, so narrowing its Width does not change
-        /// the stored rectangle.
+        /// fill is expected in 0..1. dRect and sRect arrive by value, so narrowing their Width does not
+        /// change the stored rectangles.
         /// </summary>
         private void DrawBar(FontManager fontManager, Rectangle dRect, Rectangle sRect, Texture2D Bar, Texture2D Fill, Color BarColor, float fill)
         {
@@ -116,6 +116,7 @@ namespace BadAtomXNA
             
             //determine the bar fill size
             dRect.Width = (int)((float)Fill.Width * sfx * fill);
+            sRect.Width = (int)((float)Fill.Width * fill);
 
             //draw the fill
             fontManager.DrawTexture(Fill, dRect, sRect, BarColor, SpriteBlendMode.Additive);

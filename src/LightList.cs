@@ -85,9 +85,10 @@ namespace BadAtomXNA
                 if (stream == null)
                     return null;
                 XmlSerializer serializer = new XmlSerializer(typeof(LightList));
-                LightList value = (LightList)serializer.Deserialize(stream);
+                LightList value;
+                try { value = (LightList)serializer.Deserialize(stream); }
+                finally { stream.Close(); }
                 serializer = null;
-                stream.Close();
                 stream = null;
                 return value;
             }

@@ -184,8 +184,6 @@ namespace BadAtomXNA
         }
         private void Dispose(Boolean disposing)
         {
-            // The isDisposed flag is never set here, so calling Dispose again repeats the
-            // teardown.
             if (disposing && !isDisposed)
             {
                 PowerupParticles.SetTotalTime(0);
@@ -194,6 +192,7 @@ namespace BadAtomXNA
                     this.box.Dispose();
                     this.box = null;
                 }
+                isDisposed = true;
             }
         }
         #endregion

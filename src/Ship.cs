@@ -554,8 +554,7 @@ namespace BadAtomXNA
         }
         private void Dispose(Boolean disposing)
         {
-            // Particle timers are zeroed on every call, even a repeated one. isDisposed is never
-            // set, so the guard below does not block repeat calls.
+            // Particle timers are zeroed on every call, even a repeated one.
             particleBoost.SetTotalTime(0f);
             RingOfFire.SetTotalTime(0f);
             if (disposing && !isDisposed)
@@ -565,6 +564,7 @@ namespace BadAtomXNA
                     this.box.Dispose();
                     this.box = null;
                 }
+                isDisposed = true;
             }
         }
         #endregion

@@ -63,9 +63,10 @@ namespace BadAtomXNA
 			// A missing file yields null rather than an exception, so callers must check for null.
 			if (stream == null) return null;
 			XmlSerializer worldSerializer = new XmlSerializer(typeof(StoryboardList));
-			StoryboardList storyboard = (StoryboardList)worldSerializer.Deserialize(stream);
+			StoryboardList storyboard;
+			try { storyboard = (StoryboardList)worldSerializer.Deserialize(stream); }
+			finally { stream.Close(); }
 			worldSerializer = null;
-			stream.Close();
 			stream = null;
 			return storyboard;
 		}

@@ -97,9 +97,10 @@ namespace BadAtomXNA
             if (stream == null)
                 return null;
             XmlSerializer serializer = new XmlSerializer(typeof(WaypointList));
-            WaypointList value = (WaypointList)serializer.Deserialize(stream);
+            WaypointList value;
+            try { value = (WaypointList)serializer.Deserialize(stream); }
+            finally { stream.Close(); }
             serializer = null;
-            stream.Close();
             stream = null;
             return value;
         }
