@@ -162,7 +162,7 @@ namespace BadAtomXNA
             // The projectile sits 15 units behind the transform's forward direction.
             projectileWorld = translation * Matrix.CreateTranslation( -Forward * 15f );
             // A random rotation on each update gives the charging model a spinning look.
-            projectileGraphics = Matrix.CreateScale(weaponCharge)  * projectileWorld * Matrix.CreateRotationY((float)weaponSpin.Next());
+            projectileGraphics = Matrix.CreateScale(weaponCharge)  * projectileWorld * Matrix.CreateRotationY(weaponSpin.Next());
             chargeParticles.SetTransform(projectileWorld);
         }
 

@@ -503,7 +503,7 @@ namespace BadAtomXNA
             // 1 and 10000. It is built from the viewport at load time, so it does not follow later
             // viewport changes.
             aspectRatio =
-                (float)vp.Width / (float)gd.Viewport.Height;
+                (float)vp.Width / gd.Viewport.Height;
 
             // compute the projection matrix from the Fov
             projectionFull = Matrix.CreatePerspectiveFieldOfView(
@@ -583,8 +583,8 @@ namespace BadAtomXNA
                     // BlasterTrail style entries reuse textures by enum value, so this case relies
                     // on (int)type being inside particleTextures.
                     ps = new ParticleSystem(ParticleSystemType.ShipExplode, 400, 0, 0, 0.8f, 0.8f, 20, 50, 600, 1000,
-                        new Vector4((float)0.05, (float)0.05, (float)0.6, (float)0.8),
-                        new Vector4((float)0.1, (float)0.23, (float)0.5, (float)0.4),
+                        new Vector4(0.05f, 0.05f, 0.6f, 0.8f),
+                        new Vector4(0.1f, 0.23f, 0.5f, 0.4f),
                         particleTextures[(int)type],
                         DrawMode.Additive, transform);
                     break;
@@ -592,72 +592,72 @@ namespace BadAtomXNA
                     // The red variant keeps the ShipExplode type but uses a red tint and texture
                     // 0.
                     ps = new ParticleSystem(ParticleSystemType.ShipExplode, 400, 0, 0, 0.8f, 0.8f, 20, 50, 600, 1000,
-                        new Vector4((float)0.6, (float)0.05, (float)0.6, (float)0.2),
-                        new Vector4((float)0.7, (float)0.23, (float)0.5, (float)0.4),
+                        new Vector4(0.6f, 0.05f, 0.6f, 0.2f),
+                        new Vector4(0.7f, 0.23f, 0.5f, 0.4f),
                         particleTextures[0],
                         DrawMode.Additive, transform);
                     break;
                 case ParticleSystemType.ShipTrail:
                     ps = new ParticleSystem(ParticleSystemType.ShipTrail, 150, -2, 0, 0.5f, 2, 50, 100, 1000, 1500,
-                        new Vector4((float)0.015, (float)0.12, (float)0.8, (float)0.8),
-                        new Vector4((float)0.3, (float)0.3, (float)0.8, (float)0.0),
+                        new Vector4(0.015f, 0.12f, 0.8f, 0.8f),
+                        new Vector4(0.3f, 0.3f, 0.8f, 0.0f),
                         particleTextures[(int)type],
                         DrawMode.AdditiveAndGlow, transform);
                     break;
                 case ParticleSystemType.MissileExplode:
                     ps = new ParticleSystem(ParticleSystemType.MissileExplode, 150, 0, 0, 0.5f, 0.5f, 20, 60, 800, 1200,
-                        new Vector4((float)1, (float)1, (float)1, (float)1.5),
-                        new Vector4((float)1, (float)1, (float)1, (float)-0.5),
+                        new Vector4(1f, 1f, 1f, 1.5f),
+                        new Vector4(1f, 1f, 1f, -0.5f),
                         particleTextures[(int)type],
                         DrawMode.AdditiveAndGlow, transform);
                     break;
                 case ParticleSystemType.BlasterTrail:
                     ps = new ParticleSystem(ParticleSystemType.BlasterTrail, 60, 15, 0, 0.5f, 1, 75, 160, 1000, 1500,
-                        new Vector4((float)0.05, (float)0.05, (float)0.6, (float)0.8),
-                        new Vector4((float)0.1, (float)0.23, (float)0.5, (float)0.0),
+                        new Vector4(0.05f, 0.05f, 0.6f, 0.8f),
+                        new Vector4(0.1f, 0.23f, 0.5f, 0.0f),
                         particleTextures[(int)type],
                         DrawMode.AdditiveAndGlow, transform);
                     break;
                 case ParticleSystemType.BlasterExplode:
                     ps = new ParticleSystem(ParticleSystemType.BlasterExplode, 40, 2, 0, 0.25f, 0.25f, 30, 40, 200, 800,
-                        new Vector4((float)0.05, (float)0.05, (float)0.6, (float)0.8),
-                        new Vector4((float)0.1, (float)0.23, (float)0.5, (float)0.0),
+                        new Vector4(0.05f, 0.05f, 0.6f, 0.8f),
+                        new Vector4(0.1f, 0.23f, 0.5f, 0.0f),
                         particleTextures[(int)type],
                         DrawMode.AdditiveAndGlow, transform);
                     break;
                 case ParticleSystemType.BlasterCharge:
                     ps = new ParticleSystem(ParticleSystemType.BlasterCharge, 120, 0, 0, 0.5f, 1, 15, 30, 1000, 1500,
-                        new Vector4((float)0.05, (float)0.05, (float)0.6, (float)0.05),
-                        new Vector4((float)0.03, (float)0.12, (float)0.5, (float)0.12),
+                        new Vector4(0.05f, 0.05f, 0.6f, 0.05f),
+                        new Vector4(0.03f, 0.12f, 0.5f, 0.12f),
                         particleTextures[3],
                         DrawMode.AdditiveAndGlow, transform);
                     break;
 
                 case ParticleSystemType.BlasterTrailNegative:
                     ps = new ParticleSystem(ParticleSystemType.BlasterTrail, 60, 15, 0, 0.5f, 1, 75, 160, 1000, 1500,
-                        new Vector4((float)0.6, (float)0.05, (float)0.05, (float)0.1),
-                        new Vector4((float)0.5, (float)0.12, (float)0.03, (float)0.15),
+                        new Vector4(0.6f, 0.05f, 0.05f, 0.1f),
+                        new Vector4(0.5f, 0.12f, 0.03f, 0.15f),
                         particleTextures[3],
                         DrawMode.AdditiveAndGlow, transform);
                     break;
                 case ParticleSystemType.BlasterExplodeNegative:
                     ps = new ParticleSystem(ParticleSystemType.BlasterExplode, 30, 2, 0, 0.25f, 0.25f, 30, 40, 200, 800,
-                        new Vector4((float)0.6, (float)0.05, (float)0.05, (float)0.05),
-                        new Vector4((float)0.5, (float)0.12, (float)0.03, (float)0.15),
+                        new Vector4(0.6f, 0.05f, 0.05f, 0.05f),
+                        new Vector4(0.5f, 0.12f, 0.03f, 0.15f),
                         particleTextures[4],
                         DrawMode.AdditiveAndGlow, transform);
                     break;
                 case ParticleSystemType.BlasterChargeNegative:
                     ps = new ParticleSystem(ParticleSystemType.BlasterCharge, 120, 0, 0, 0.5f, 1, 15, 30, 1000, 1500,
-                        new Vector4((float)0.6, (float)0.05, (float)0.05, (float)0.05),
-                        new Vector4((float)0.5, (float)0.12, (float)0.03, (float)0.10),
+                        new Vector4(0.6f, 0.05f, 0.05f, 0.05f),
+                        new Vector4(0.5f, 0.12f, 0.03f, 0.10f),
                         particleTextures[3],
                         DrawMode.AdditiveAndGlow, transform);
                     break;
                 case ParticleSystemType.ThrustRing:
                     ps = new ParticleSystem(ParticleSystemType.ThrustRing, 800, 0, 24.75f, 0.50f, 2.5f, 12, 16, 1000, 1500,
-                        new Vector4((float)0.500, (float)7.0, (float)0.0, (float)0.02),
-                        new Vector4((float)0.6, (float)7.0, (float)0.0, (float)0.1),
+                        new Vector4(0.500f, 7.0f, 0.0f, 0.02f),
+                        new Vector4(0.6f, 7.0f, 0.0f, 0.1f),
                         particleTextures[5],
                         DrawMode.AdditiveAndGlow, transform);
                     break;
@@ -665,44 +665,44 @@ namespace BadAtomXNA
                     // The bling field's third argument is the distance of the initial player
                     // position from the origin.
                     ps = new ParticleSystem(ParticleSystemType.BlingParticles, 4000, 0, GameOptions.InitPlayerPosition.Length(), 5f, 10.5f, 0, 20, 1000, 1500,
-                        new Vector4((float)0.8, (float)0.8, (float)0.8, (float)0.23),
-                        new Vector4((float)0.8, (float)0.8, (float)0.8, (float)0.43),
+                        new Vector4(0.8f, 0.8f, 0.8f, 0.23f),
+                        new Vector4(0.8f, 0.8f, 0.8f, 0.43f),
                         particleTextures[6],
                         DrawMode.AdditiveAndGlow, transform);
                     break;
                 case ParticleSystemType.RugoidProjectile:
                     // Rugoid shots are registered as BlasterTrail systems.
                     ps = new ParticleSystem(ParticleSystemType.BlasterTrail, 75, 0, 0, 0.5f, 10, 15, 30, 1000, 1500,
-                        new Vector4((float)0.7, (float)0.2, (float)0.3, (float)0.8),
-                        new Vector4((float)0.7, (float)0.2, (float)0.3, (float)0.2),
+                        new Vector4(0.7f, 0.2f, 0.3f, 0.8f),
+                        new Vector4(0.7f, 0.2f, 0.3f, 0.2f),
                         particleTextures[5],
                         DrawMode.AdditiveAndGlow, transform);
                     break;
                 case ParticleSystemType.RugoidProjectileBlue:
                     ps = new ParticleSystem(ParticleSystemType.BlasterTrail, 75, 0, 0, 0.5f, 10, 15, 30, 1000, 1500,
-                        new Vector4((float)0.1, (float)0.2, (float)0.3, (float)0.7),
-                        new Vector4((float)0.1, (float)0.2, (float)0.3, (float)0.6),
+                        new Vector4(0.1f, 0.2f, 0.3f, 0.7f),
+                        new Vector4(0.1f, 0.2f, 0.3f, 0.6f),
                         particleTextures[6],
                         DrawMode.AdditiveAndGlow, transform);
                     break;
                 case ParticleSystemType.Beam:
                     ps = new ParticleSystem(ParticleSystemType.Beam, 600, 25, 24.75f, 0.50f, 2.5f, 12, 16, 1000, 1500,
-                        new Vector4((float)0.500, (float)7.0, (float)0.0, (float)0.1),
-                        new Vector4((float)0.6, (float)7.0, (float)0.0, (float)0.5),
+                        new Vector4(0.500f, 7.0f, 0.0f, 0.1f),
+                        new Vector4(0.6f, 7.0f, 0.0f, 0.5f),
                         particleTextures[5],
                         DrawMode.AdditiveAndGlow, transform);
                     break;
                 case ParticleSystemType.TankThruster:
                     ps = new ParticleSystem(ParticleSystemType.ShipTrail, 175, 0, 20, 0.5f, 2f, 50, 100, 1000, 1500,
-                        new Vector4((float)0.015, (float)0.12, (float)0.8, (float)0.8),
-                        new Vector4((float)0.3, (float)0.5, (float)0.8, (float)0.1),
+                        new Vector4(0.015f, 0.12f, 0.8f, 0.8f),
+                        new Vector4(0.3f, 0.5f, 0.8f, 0.1f),
                         particleTextures[1],
                         DrawMode.AdditiveAndGlow, transform);
                     break;
                 case ParticleSystemType.CannonExplode:
                     ps = new ParticleSystem(ParticleSystemType.CannonExplode, 600, 0, 0, 0.8f, 0.8f, 40, 60, 600, 1000,
-                        new Vector4((float)0.8, (float)0.1, (float)0.6, (float)0.8),
-                        new Vector4((float)0.7, (float)0.1, (float)0.5, (float)0.2),
+                        new Vector4(0.8f, 0.1f, 0.6f, 0.8f),
+                        new Vector4(0.7f, 0.1f, 0.5f, 0.2f),
                         particleTextures[0],
                         DrawMode.Additive, transform);
                     break;

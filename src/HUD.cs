@@ -46,8 +46,8 @@ namespace BadAtomXNA
             this.gameManager = gameManager;
             // Scale against a 1920x1080 layout. At 1280x720 both factors are about 0.667, so a
             // 286x26 bar draws at 190x17.
-            sfx = (float)gameManager.HRES / 1920.0f;
-            sfy = (float)gameManager.VRES / 1080.0f;
+            sfx = gameManager.HRES / 1920.0f;
+            sfy = gameManager.VRES / 1080.0f;
 
             hres = gameManager.HRES;
             vres = gameManager.VRES;
@@ -67,23 +67,23 @@ namespace BadAtomXNA
 
             // Bar positions are fractions of the screen size from GameOptions; 0.05 at width 1280
             // places a bar at x = 64.
-            int posEngyDX = (int)((float)hres * GameOptions.posEnergyBarX);
-            int posEngyDY = (int)((float)vres * GameOptions.posEnergyBarY);
-            int negEngyDX = (int)((float)hres * GameOptions.negEnergyBarX);
-            int negEngyDY = (int)((float)vres * GameOptions.negEnergyBarY);
-            int posChargeDX = (int)((float)hres * GameOptions.posChargeBarX);
-            int posChargeDY = (int)((float)vres * GameOptions.posChargeBarY);
-            int negChargeDX = (int)((float)hres * GameOptions.negChargeBarX);
-            int negChargeDY = (int)((float)vres * GameOptions.negChargeBarY);
-             int stableDX = (int)((float)hres * GameOptions.stableBarX);
-            int stableDY = (int)((float)vres * GameOptions.stableBarY);
+            int posEngyDX = (int)(hres * GameOptions.posEnergyBarX);
+            int posEngyDY = (int)(vres * GameOptions.posEnergyBarY);
+            int negEngyDX = (int)(hres * GameOptions.negEnergyBarX);
+            int negEngyDY = (int)(vres * GameOptions.negEnergyBarY);
+            int posChargeDX = (int)(hres * GameOptions.posChargeBarX);
+            int posChargeDY = (int)(vres * GameOptions.posChargeBarY);
+            int negChargeDX = (int)(hres * GameOptions.negChargeBarX);
+            int negChargeDY = (int)(vres * GameOptions.negChargeBarY);
+             int stableDX = (int)(hres * GameOptions.stableBarX);
+            int stableDY = (int)(vres * GameOptions.stableBarY);
 
 
-            dPosEngy = new Rectangle(posEngyDX, posEngyDY, (int)((float)286 * sfx), (int)((float)26 * sfy));
-            dNegEngy = new Rectangle(negEngyDX, negEngyDY, (int)((float)286 * sfx), (int)((float)26 * sfy));
-            dPosChg = new Rectangle(posChargeDX, posChargeDY, (int)((float)114 * sfx), (int)((float)10 * sfy));
-            dNegChg = new Rectangle(negChargeDX, negChargeDY, (int)((float)114 * sfx), (int)((float)10 * sfy));
-             dStability = new Rectangle(stableDX, stableDY, (int)((float)286 * sfx), (int)((float)26 * sfy));
+            dPosEngy = new Rectangle(posEngyDX, posEngyDY, (int)(286 * sfx), (int)(26 * sfy));
+            dNegEngy = new Rectangle(negEngyDX, negEngyDY, (int)(286 * sfx), (int)(26 * sfy));
+            dPosChg = new Rectangle(posChargeDX, posChargeDY, (int)(114 * sfx), (int)(10 * sfy));
+            dNegChg = new Rectangle(negChargeDX, negChargeDY, (int)(114 * sfx), (int)(10 * sfy));
+             dStability = new Rectangle(stableDX, stableDY, (int)(286 * sfx), (int)(26 * sfy));
 
 
             // Source rectangles cover the full 1080p texture sizes, so the bar and fill art must
@@ -115,8 +115,8 @@ namespace BadAtomXNA
             fontManager.DrawTexture(Bar, dRect, sRect, Color.White, SpriteBlendMode.AlphaBlend);
             
             //determine the bar fill size
-            dRect.Width = (int)((float)Fill.Width * sfx * fill);
-            sRect.Width = (int)((float)Fill.Width * fill);
+            dRect.Width = (int)(Fill.Width * sfx * fill);
+            sRect.Width = (int)(Fill.Width * fill);
 
             //draw the fill
             fontManager.DrawTexture(Fill, dRect, sRect, BarColor, SpriteBlendMode.Additive);

@@ -104,7 +104,7 @@ namespace BadAtomXNA
         {
             // random.Next(n) returns an integer from 0 to n-1, so the vertical push only ever goes
             // along +up in whole steps. The sideways push is constant.
-            Vector3 acceleration = right * GameOptions.powerupSpeed + up * (float)random.Next(GameOptions.powerupSpeedRnd);
+            Vector3 acceleration = right * GameOptions.powerupSpeed + up * random.Next(GameOptions.powerupSpeedRnd);
             velocity += acceleration * elapsed;
             // Drag is applied once per call, not per second, so the damping depends on frame rate.
             // At 0.98 a frame, velocity halves in about 34 frames.

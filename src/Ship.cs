@@ -325,7 +325,7 @@ namespace BadAtomXNA
             particleBoost.Enabled = true;
             particleBoost.SetTransform(world * Matrix.CreateTranslation(-direction.X * 1, -direction.Y * 1, -direction.Z * 1) * Matrix.CreateFromAxisAngle(direction, -spin));
             // The trail speeds up with spin. A spin velocity of 20 gives a velocity scale of 0.28.
-            particleBoost.VelocityScale = 0.08f + 0.01f * (float)Math.Abs(spinVel);
+            particleBoost.VelocityScale = 0.08f + 0.01f * Math.Abs(spinVel);
         }
 
         private void UpdateVibration(float elapsed)

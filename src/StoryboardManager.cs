@@ -79,7 +79,7 @@ namespace BadAtomXNA
                 int Height;
                 // Screens narrower than 3:2 are letterboxed, e.g. 800x600 (1.33) gets height 450
                 // and Y 75; Y uses the full height, so it must be computed first.
-                if ((float)ScreenRect.Width / (float)ScreenRect.Height < 1.5f)   // 4:3 aspect ratio
+                if ((float)ScreenRect.Width / ScreenRect.Height < 1.5f)   // 4:3 aspect ratio
                 {
                     Height = (ScreenRect.Width * 9) / 16;
                     ScreenRect.Y = (ScreenRect.Height - Height) / 2;
