@@ -115,7 +115,6 @@ namespace BadAtomXNA
 			}
 			else if(!musicCue.IsPlaying)
 			{
-				musicCue = null;
 				musicCue = soundBank.GetCue(cueName);
 				musicCue.Play();
 			}

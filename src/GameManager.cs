@@ -395,8 +395,6 @@ namespace BadAtomXNA
             // frame regardless.
             if (GameTimerIsRunning)
                 GameManagerTime += elapsedTime;
-            else
-                GameManagerTime = GameManagerTime;
 
             //updates each manager
             player.Update(elapsedTime);
@@ -742,10 +740,8 @@ namespace BadAtomXNA
 
         // add a new projectile
         public Projectile AddProjectile(ProjectileType type, int player,
-            Matrix transform, float velocity, float damage, Vector3 Destination, RenderTechnique technique)
+            Matrix transform, float velocity, float damage, Vector3 destination, RenderTechnique technique)
         {
-            Vector3 destination = Destination;
-
             // Every projectile type is built with model 0.
             Projectile proj = new Projectile(type, projectileModels[0],
                 player, velocity, damage, transform, destination, technique);

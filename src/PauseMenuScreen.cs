@@ -58,7 +58,7 @@ namespace BadAtomXNA
                 case 1:  //settings
                     // Options open on top; this menu stays underneath and is shown again when they
                     // close.
-                    this.ScreenManager.AddScreen(new OptionsMenuScreen((this.ScreenManager.GameManager)));
+                    this.ScreenManager.AddScreen(new OptionsMenuScreen(this.ScreenManager.GameManager));
                     break;
                 case 2:   // quit game
 

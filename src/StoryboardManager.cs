@@ -96,7 +96,7 @@ namespace BadAtomXNA
             if (isPlaying == true)
             {
                 // Clamped at 0 so the exact zero test below fires once the slide time runs out.
-                messageTime = MathHelper.Clamp(messageTime -= elapsed, 0.0f, 1000);     // Countdown timer fo the current slide. 
+                messageTime = MathHelper.Clamp(messageTime - elapsed, 0.0f, 1000);     // Countdown timer fo the current slide. 
 
                 if (OneActive == true)
                 {

@@ -106,7 +106,6 @@ namespace BadAtomXNA
         {
             // Called every frame so no rumble carries over from gameplay into the slides.
             gameManager.StopVibration();
-            GraphicsDevice graphics = this.ScreenManager.GraphicsDevice;
             this.ScreenManager.FontManager.BeginText();
             storyboardManager.Draw(this.ScreenManager.FontManager);
             this.ScreenManager.FontManager.EndText();
