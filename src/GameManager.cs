@@ -33,7 +33,6 @@ namespace BadAtomXNA
 
         //***************
         //Color and Buffer Info
-        //Color and Buffer Info
         public Color BackBufferColor = Color.Black;
         public byte BackBufferControl = (byte)ClearOptions.Target |
             (byte)ClearOptions.DepthBuffer;
@@ -42,7 +41,6 @@ namespace BadAtomXNA
         public GameplayScreen gameplayScreen;
         
         //***************
-        //Camera and Perspective Info
         //Camera and Perspective Info
         int screenHeight;
         public int VRES { get { return screenHeight; } set { screenHeight = value; } }
@@ -56,7 +54,6 @@ namespace BadAtomXNA
         public Matrix Projection { get { return projectionFull; } }
         
         //***************
-        //Various Managers
         //Various Managers
 
 
@@ -73,7 +70,6 @@ namespace BadAtomXNA
         LightList levelLights;
 
         //***************
-        //Various Files and their respective XNA Objects
         //Various Files and their respective XNA Objects
         
         //particles
@@ -122,7 +118,6 @@ namespace BadAtomXNA
         Matrix[] bones = new Matrix[GameOptions.MaxBonesPerModel];
        
         //***************
-        //Level Manager Setup
         //Level Manager Setup
         public GameManager(AudioManager audioManager,int res_x,int res_y)
         {
