@@ -105,9 +105,9 @@ namespace BadAtomXNA
                 return true;
             }
             if (stream == null) return false;
-            XmlSerializer worldSerializer = new XmlSerializer(typeof(EnemyList));
-            worldSerializer.Serialize(stream, this);
-            worldSerializer = null;
+            XmlSerializer serializer = new XmlSerializer(typeof(EnemyList));
+            serializer.Serialize(stream, this);
+            serializer = null;
             stream.Close();
             stream = null;
 
@@ -129,13 +129,13 @@ namespace BadAtomXNA
             }
             // A missing file yields null; other IO or XML errors propagate.
             if (stream == null) return null;
-            XmlSerializer worldSerializer = new XmlSerializer(typeof(EnemyList));
-            EnemyList world;
-            try { world = (EnemyList)worldSerializer.Deserialize(stream); }
+            XmlSerializer serializer = new XmlSerializer(typeof(EnemyList));
+            EnemyList enemyList;
+            try { enemyList = (EnemyList)serializer.Deserialize(stream); }
             finally { stream.Close(); }
-            worldSerializer = null;
+            serializer = null;
             stream = null;
-            return world;
+            return enemyList;
         }
 
     }

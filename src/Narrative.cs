@@ -143,14 +143,14 @@ namespace BadAtomXNA
             XmlSerializer serializer = new XmlSerializer(typeof(NarrativeList));
             // XmlSerializer handles only public members, so the narratives list and every public
             // Narrative field round-trip.
-            NarrativeList NarrativeList;
-            try { NarrativeList = (NarrativeList)serializer.Deserialize(stream); }
+            NarrativeList narrativeList;
+            try { narrativeList = (NarrativeList)serializer.Deserialize(stream); }
             finally { stream.Close(); }
             serializer = null;
 
             stream = null;
 
-            return NarrativeList;
+            return narrativeList;
         }
     }
 }

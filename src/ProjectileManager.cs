@@ -17,11 +17,11 @@ namespace BadAtomXNA
     /// </summary>
     public class ProjectileManager
     {
-        private GameManager game;
+        private GameManager gameManager;
 
-        public ProjectileManager(GameManager game)
+        public ProjectileManager(GameManager gameManager)
         {
-            this.game = game;
+            this.gameManager = gameManager;
             projectiles = new LinkedList<Projectile>();
             deleteProjectiles = new List<LinkedListNode<Projectile>>();
         }
@@ -45,7 +45,7 @@ namespace BadAtomXNA
 
             for (LinkedListNode<Projectile> node = projectiles.First; node != null; node = node.Next)
             {
-                bool active = node.Value.Update(elapsedTime, game);
+                bool active = node.Value.Update(elapsedTime, gameManager);
 
                 if (!active)
                 {
@@ -63,7 +63,7 @@ namespace BadAtomXNA
         {
             foreach (Projectile projectile in projectiles)
             {
-                projectile.Draw(game, gd, technique, cameraPosition, viewProjection, lights);
+                projectile.Draw(gameManager, gd, technique, cameraPosition, viewProjection, lights);
             }
         }
     }

@@ -39,9 +39,9 @@ namespace BadAtomXNA
 		{
 			Stream stream = File.Create(filename);
 			if (stream == null) return false;
-			XmlSerializer worldSerializer = new XmlSerializer(typeof(StoryboardList));
-			worldSerializer.Serialize(stream, this);
-			worldSerializer = null;
+			XmlSerializer serializer = new XmlSerializer(typeof(StoryboardList));
+			serializer.Serialize(stream, this);
+			serializer = null;
 			stream.Close();
 			stream = null;
 
@@ -62,11 +62,11 @@ namespace BadAtomXNA
 			}
 			// A missing file yields null rather than an exception, so callers must check for null.
 			if (stream == null) return null;
-			XmlSerializer worldSerializer = new XmlSerializer(typeof(StoryboardList));
+			XmlSerializer serializer = new XmlSerializer(typeof(StoryboardList));
 			StoryboardList storyboard;
-			try { storyboard = (StoryboardList)worldSerializer.Deserialize(stream); }
+			try { storyboard = (StoryboardList)serializer.Deserialize(stream); }
 			finally { stream.Close(); }
-			worldSerializer = null;
+			serializer = null;
 			stream = null;
 			return storyboard;
 		}
