@@ -1,4 +1,5 @@
 using System;
+using Microsoft.Xna.Framework;
 
 namespace BadAtomXNA
 {
@@ -152,7 +153,7 @@ namespace BadAtomXNA
         /// Unlike HandleInput, this method is called regardless of whether the screen
         /// is active, hidden, or in the middle of a transition.
         /// </summary>
-        public virtual void Update(Microsoft.Xna.Framework.GameTime gameTime, bool otherScreenHasFocus,
+        public virtual void Update(GameTime gameTime, bool otherScreenHasFocus,
                                                        bool coveredByOtherScreen)
         {
             // Stored every frame so IsActive reflects the focus state passed in this update.
@@ -211,7 +212,7 @@ namespace BadAtomXNA
         /// <summary>
         /// Helper for updating the screen transition position.
         /// </summary>
-        private bool UpdateTransition(Microsoft.Xna.Framework.GameTime gameTime, TimeSpan time, int direction)
+        private bool UpdateTransition(GameTime gameTime, TimeSpan time, int direction)
         {
             // How much should we move by?
             float transitionDelta;
@@ -230,7 +231,7 @@ namespace BadAtomXNA
             {
                 // Clamped so overshoot does not carry into the next transition, e.g. 0.98 + 0.032
                 // = 1.012 becomes 1.
-                transitionPosition = Microsoft.Xna.Framework.MathHelper.Clamp(transitionPosition, 0, 1);
+                transitionPosition = MathHelper.Clamp(transitionPosition, 0, 1);
                 return false;
             }
 
@@ -250,7 +251,7 @@ namespace BadAtomXNA
         /// <summary>
         /// Allows the screen to draw itself.
         /// </summary>
-        public abstract void Draw(Microsoft.Xna.Framework.GameTime gameTime);
+        public abstract void Draw(GameTime gameTime);
 
 
         /// <summary>

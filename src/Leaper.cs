@@ -25,7 +25,7 @@ namespace BadAtomXNA
 		Matrix[] FlapTransforms;
 		Matrix[] boneTransforms;
 
-		public BadAtomXNA.EnemyType Type { get { return EnemyType.Leaper; } }
+		public EnemyType Type { get { return EnemyType.Leaper; } }
 		#endregion
 
 		#region EnemyShip Implementation
@@ -108,7 +108,7 @@ namespace BadAtomXNA
 			particleBoost.Enabled = false;
 		}
 
-		public override BadAtomXNA.EnemyType GetEnemyType()
+		public override EnemyType GetEnemyType()
 		{
 			return EnemyType.Leaper;
 		}

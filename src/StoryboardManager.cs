@@ -1,4 +1,5 @@
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 
 namespace BadAtomXNA
@@ -53,7 +54,7 @@ namespace BadAtomXNA
             CurrentSlideRect2.Y = 0;                        
         }
 
-        public void LoadStoryboard( Microsoft.Xna.Framework.Content.ContentManager content, Rectangle ScreenRectangle)
+        public void LoadStoryboard(ContentManager content, Rectangle ScreenRectangle)
         {
             // Loads only once; later calls do nothing while SlidePics is set, even if LevelNumber
             // has changed.

@@ -18,7 +18,7 @@ namespace BadAtomXNA
 		#region Variables
         private Random weaponSpin;
 
-		private Microsoft.Xna.Framework.Graphics.Model WeaponModel;
+		private Model WeaponModel;
 		private ParticleSystem chargeParticles;
 		private ParticleSystem chargeParticles2;
 		private ParticleSystem chargeParticles3;
