@@ -111,9 +111,9 @@ namespace BadAtomXNA
             }
             if (stream == null) { return false; }
 
-            XmlSerializer serializer1 = new XmlSerializer(typeof(NarrativeList));
-            serializer1.Serialize(stream, this);
-            serializer1 = null;
+            XmlSerializer narrativeSerializer = new XmlSerializer(typeof(NarrativeList));
+            narrativeSerializer.Serialize(stream, this);
+            narrativeSerializer = null;
 
             stream.Close();
             stream = null;
